@@ -33,6 +33,9 @@ namespace StoreManagementSystem.FunctionApp
         {
             log.LogInformation("C# HTTP trigger function processed a request.");
             string name = req.Query["name"];
+            if (string.IsNullOrEmpty(name)) {
+                return new BadRequestObjectResult("Missing name.");
+            }
 
             string requestBody = await new StreamReader(req.Body).ReadToEndAsync();
             

@@ -14,6 +14,7 @@ public class CreatePdfTests
         var path = $"/api/CreatePdf?name={name}.pdf";
         var first = await client.PostAsync(path, new StringContent("<h1>A</h1>"));
         var second = await client.PostAsync(path, new StringContent("<h1>B</h1>"));
+        Assert.Equal(400, (int)(await client.PostAsync("/api/CreatePdf", null)).StatusCode);
 
         Assert.EndsWith($"/label/{name}.pdf", await first.Content.ReadAsStringAsync());
         var url = await second.Content.ReadAsStringAsync();

@@ -1,4 +1,4 @@
-// Stand-in for DinkToPdf: the members the app calls, run by the wkhtmltopdf program.
+// Stand-in for DinkToPdf, run by wkhtmltopdf.
 using System.Diagnostics;
 using System.Text;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Azure Functions host: runs Startup, creates the label container, serves CreatePdf.
+// Stand-in for the Azure Functions host.
 using Azure.Storage.Blobs;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Azure.Functions.Extensions.DependencyInjection;
